@@ -194,8 +194,9 @@ public class Enemy : MonoBehaviour
                 }
                 else
                 {
-                    // t2 is never reset here, so it adds up over all frames without a hit; at 12
-                    // seconds speed is set back to 2.5 rather than to its starting value.
+                    // t2 adds up over this alarm's frames without a hit and starts again from 0 when
+                    // the enemy calms; at 12 seconds speed is set back to 2.5 rather than to its
+                    // starting value.
                     t2 += Time.deltaTime;
                     fire = false;
                     BroadcastMessage("Fire", fire);
@@ -203,6 +204,7 @@ public class Enemy : MonoBehaviour
                     {
                         calm = true;
                         speed = 2.5f;
+                        t2 = 0;
                     }
 
                 }
