@@ -117,15 +117,22 @@ public class JobTests
     }
 
     [Fact]
-    public void Shooting_stops_and_calms_at_once_when_the_player_is_on_another_layer()
+    public void Shooting_stops_and_calms_at_once_when_the_player_is_on_another_layer_and_a_new_alarm_gets_its_own_12_s()
     {
         var enemy = Soldier("stayMod", 7);
+        enemy.Mask = 0;
+        Run(6);
+        enemy.Mask = 1 << 10 | 1 << 8;
         Run(0.5f);
         enemy.target.layer = 8;
-        enemy.Mask = 1 << 10 | 1 << 8;
         Scene.Frame(dt);
         Assert.False(enemy.GetComponent<AI_control>().fire);
         Assert.True(enemy.calm);
+        enemy.target.layer = 10;
+        Scene.Frame(dt);
+        enemy.Mask = 0;
+        Run(6.5f);
+        Assert.False(enemy.calm);
     }
 
     [Fact]

@@ -185,10 +185,11 @@ public class Enemy : MonoBehaviour
                         else
                         {
                             // The player is seen but not on layer 10, so the enemy stops shooting
-                            // and calms at once.
+                            // and calms at once; the next alarm gets its own 12 s.
                             fire = false;
                             BroadcastMessage("Fire", fire);
                             calm = true;
+                            t2 = 0;
                         }
                     }
                 }
