@@ -77,6 +77,7 @@ public class Enemy : MonoBehaviour
                     {
                         calm = false;
                         speed = fastspeed;
+                        t2 = 0;
                         // Sends Alarm to every component on this object and its children; speed
                         // stays at fastspeed until the enemy calms down.
                         BroadcastMessage("Alarm");
@@ -185,19 +186,17 @@ public class Enemy : MonoBehaviour
                         else
                         {
                             // The player is seen but not on layer 10, so the enemy stops shooting
-                            // and calms at once; the next alarm gets its own 12 s.
+                            // and calms at once.
                             fire = false;
                             BroadcastMessage("Fire", fire);
                             calm = true;
-                            t2 = 0;
                         }
                     }
                 }
                 else
                 {
-                    // t2 adds up over this alarm's frames without a hit and starts again from 0 when
-                    // the enemy calms; at 12 seconds speed is set back to 2.5 rather than to its
-                    // starting value.
+                    // t2 starts from 0 at each alarm and adds up over its frames without a hit; at 12
+                    // seconds speed is set back to 2.5 rather than to its starting value.
                     t2 += Time.deltaTime;
                     fire = false;
                     BroadcastMessage("Fire", fire);
@@ -205,7 +204,6 @@ public class Enemy : MonoBehaviour
                     {
                         calm = true;
                         speed = 2.5f;
-                        t2 = 0;
                     }
 
                 }
