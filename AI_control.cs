@@ -40,12 +40,11 @@ public class AI_control : MonoBehaviour
                 Rigidbody2D bullet = (Rigidbody2D)Instantiate(Bullet, launchPosition.transform.position, launchPosition.transform.rotation);
                 // The negated scale mirrors the bullet against this soldier's facing.
                 bullet.transform.localScale = -this.transform.localScale;
-                float quat = Random.Range(-accuraty, accuraty);
-                Quaternion bullerRotation = bullet.transform.rotation;
+                Quaternion bulletRotation = bullet.transform.rotation;
                 // This overwrites the raw quaternion z component, not an angle, replacing any z
                 // rotation taken from launchPosition.
-                bullerRotation.z = quat;
-                bullet.transform.rotation = bullerRotation;
+                bulletRotation.z = Random.Range(-accuraty, accuraty);
+                bullet.transform.rotation = bulletRotation;
                 // t is reset to zero rather than reduced by rate, so leftover time is dropped and
                 // at most one bullet leaves per step.
                 t = 0;
@@ -66,8 +65,8 @@ public class AI_control : MonoBehaviour
 
     public virtual void Alarm()
     {
-        GameObject aumarm = Instantiate(alarm, transform.position, transform.rotation) as GameObject;
-        aumarm.transform.parent = transform;
+        GameObject alarmCopy = Instantiate(alarm, transform.position, transform.rotation) as GameObject;
+        alarmCopy.transform.parent = transform;
     }
 
     public virtual System.Collections.IEnumerator Die(int i)
