@@ -81,7 +81,7 @@ public class AI_control : MonoBehaviour
         controller.enabled = false;
         collider0.enabled = false;
         collider1.enabled = false;
-        (gameObject.GetComponent(typeof(Rigidbody2D)) as Rigidbody2D).Sleep();
+        gameObject.GetComponent<Rigidbody2D>().Sleep();
         yield return new WaitForSeconds(2);
         Destroy(gameObject);
     }

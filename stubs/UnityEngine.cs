@@ -61,8 +61,7 @@ namespace UnityEngine
             return c;
         }
 
-        public Component GetComponent(Type type) => components.Find(type.IsInstanceOfType);
-        public T GetComponent<T>() where T : Component => GetComponent(typeof(T)) as T;
+        public T GetComponent<T>() where T : Component => components.OfType<T>().FirstOrDefault();
 
         public void SendMessage(string methodName, object value = null)
         {
