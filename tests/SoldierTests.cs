@@ -1,11 +1,11 @@
-// One test a job of ../shared/JOBS.md, on the example's scene (Demo.Build). One class: the stand-in's scene is
+// Tests of the soldier on the example's scene (Demo.Build). One class: the stand-in's scene is
 // static, so the tests run one after another.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class JobTests
+public class SoldierTests
 {
     const float dt = 1 / 32f;
 
